@@ -3,12 +3,16 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.ComponentModel.DataAnnotations;
 using System.Data;
+using System.Diagnostics;
+using System.Globalization;
+using System.Linq;
 using System.Linq.Expressions;
+using System.Reflection;
+using System.Text;
+using System.Threading;
 using Gemstone;
 using Gemstone.ComponentModel.DataAnnotations;
 using Gemstone.Diagnostics;
-using Gemstone.EventHandlerExtensions;
-using Gemstone.IO;
 using Gemstone.Timeseries;
 using Gemstone.Timeseries.Adapters;
 using sttp;
@@ -23,6 +27,16 @@ namespace WaveApps;
 /// </summary>
 public abstract class PythonDataProxyBase : FacileActionAdapterBase
 {
+    #region [ Members ]
+
+    private ProxyDataPublisher m_publisher;
+    private ProxyDataSubscriber m_subscriber;
+    private Process m_pythonProcess;
+    private long m_forwarded;
+    private long m_received;
+
+    #endregion
+
     #region [ Properties ]
 
     /// <summary>
@@ -40,17 +54,8 @@ public abstract class PythonDataProxyBase : FacileActionAdapterBase
     [EditorBrowsable(EditorBrowsableState.Never)]
     public override MeasurementKey[] InputMeasurementKeys
     {
-        get
-        {
-            // Always null, so the base adapter sees no input measurement keys from this type.
-            return null;
-        }
-        // The value is discarded, so an inputMeasurementKeys entry in the connection string never
-        // becomes keys here.
-        set
-        {
-            //Do not parse connectionString key.
-        }
+        get;
+        set;
     }
 
     /// <summary>
@@ -164,34 +169,139 @@ public abstract class PythonDataProxyBase : FacileActionAdapterBase
     /// <inheritdoc />
     public override bool SupportsTemporalProcessing => true;
 
+    /// <summary>
+    /// Gets the status of the <see cref="PythonDataProxyBase"/>: the base's and the proxy's own.
+    /// </summary>
     public override string Status
     {
         get
         {
-            return "     We are literally nothing";
+            StringBuilder status = new(base.Status);
+            status.AppendLine($"  Host adapter publisher port: {HostAdapterPublisherPort}");
+            status.AppendLine($"   Python calculation server: {PythonCalcServer}:{PythonCalcPublisherPort}");
+            status.AppendLine($"     Launched Python process: {(m_pythonProcess is null ? "none" : $"PID {m_pythonProcess.Id}")}");
+            status.AppendLine($"      Measurements forwarded: {Interlocked.Read(ref m_forwarded)}");
+            status.AppendLine($"       Measurements received: {Interlocked.Read(ref m_received)}");
+            return status.ToString();
         }
     }
     #endregion
 
     #region [ Methods ]
 
+    /// <summary>
+    /// Releases the publisher and the subscriber, and ends a launched Python process.
+    /// </summary>
     protected override void Dispose(bool disposing)
     {
+        if (disposing)
+        {
+            m_publisher?.Dispose();
+            m_subscriber?.Dispose();
+            m_pythonProcess?.Kill(true);
+            m_pythonProcess?.Dispose();
+        }
+
         base.Dispose(disposing);
     }
 
+    /// <summary>
+    /// Initializes the <see cref="PythonDataProxyBase"/>: its settings, its publisher to the Python side, its
+    /// subscriber to the Python calculation and, when asked for, the Python process.
+    /// </summary>
     public override void Initialize()
     {
+        base.Initialize();
+
+        m_publisher = new ProxyDataPublisher { ConnectionString = $"port={HostAdapterPublisherPort}" };
+        m_publisher.StatusMessage += (_, message) => OnStatusMessage(MessageLevel.Info, message);
+
+        m_subscriber = new ProxyDataSubscriber { ConnectionString = $"server={PythonCalcServer}:{PythonCalcPublisherPort}", DataSource = DataSource };
+        m_subscriber.StatusMessage += (_, message) => OnStatusMessage(MessageLevel.Info, message);
+        m_subscriber.NewMeasurements += (_, measurements) =>
+        {
+            Interlocked.Add(ref m_received, measurements.Count);
+            OnNewMeasurements(measurements);
+        };
+
+        if (!AutoLaunchPythonAdapter)
+            return;
+
+        string[] command = PythonLaunchCommand
+            .Replace("{HostAdapterPublisherPort}", $"{HostAdapterPublisherPort}")
+            .Replace("{PythonCalcPublisherPort}", $"{PythonCalcPublisherPort}")
+            .Split(' ', StringSplitOptions.RemoveEmptyEntries);
+
+        m_pythonProcess = Process.Start(command[0], command[1..]);
+        OnStatusMessage(MessageLevel.Info, $"Launched Python calculation adapter: {string.Join(' ', command)}");
     }
 
+    /// <summary>
+    /// Starts the publisher, with the settings as they stand once a derived adapter has initialized, and the subscriber.
+    /// </summary>
+    public override void Start()
+    {
+        base.Start();
+        m_publisher.DataSource = GetPythonSettings();
+        m_publisher.Start();
+        m_subscriber.Start();
+    }
+
+    /// <summary>
+    /// Stops the publisher and the subscriber.
+    /// </summary>
+    public override void Stop()
+    {
+        base.Stop();
+        m_publisher?.Stop();
+        m_subscriber?.Stop();
+    }
+
+    /// <summary>
+    /// Gets a one-line status of the measurements forwarded and received, cut to <paramref name="maxLength"/>.
+    /// </summary>
     public override string GetShortStatus(int maxLength)
     {
-        return "yes";
+        string status = $"Forwarded {Interlocked.Read(ref m_forwarded)} measurements to Python, received {Interlocked.Read(ref m_received)}";
+        return status[..Math.Min(maxLength, status.Length)];
     }
 
+    /// <summary>
+    /// Hands the measurements to the publisher that the Python side subscribes to.
+    /// </summary>
     public override void QueueMeasurementsForProcessing(IEnumerable<IMeasurement> measurements)
     {
+        IMeasurement[] batch = measurements.ToArray();
+        m_publisher.QueueMeasurementsForProcessing(batch);
+        Interlocked.Add(ref m_forwarded, batch.Length);
 
+        if (LogRouteCalculationLatency && batch.Length > 0)
+            OnStatusMessage(MessageLevel.Info, $"Routed {batch.Length} measurements to Python, latency {new TimeSpan(DateTime.UtcNow.Ticks - batch.Max(measurement => (long)measurement.Timestamp)).TotalMilliseconds:0.###} ms");
+    }
+
+    // One table of the settings that carry an alternate name for the Python side, by that name, their values as text.
+    private DataSet GetPythonSettings()
+    {
+        DataTable settings = new("Settings");
+        settings.Columns.Add("Name");
+        settings.Columns.Add("Value");
+
+        foreach (PropertyInfo property in GetType().GetProperties())
+        {
+            if (property.GetCustomAttribute<ConnectionStringParameterAttribute>() is null || property.GetCustomAttribute<AmbientValueAttribute>()?.Value is not string name)
+                continue;
+
+            settings.Rows.Add(name, property.GetValue(this) switch
+            {
+                MeasurementKey key => key.SignalID.ToString(),
+                MeasurementKey[] keys => string.Join(";", keys.Select(key => key.SignalID)),
+                var value => Convert.ToString(value, CultureInfo.InvariantCulture)
+            });
+        }
+
+        DataSet dataSet = new();
+        dataSet.Tables.Add(settings);
+        return dataSet;
     }
 
     #endregion
