@@ -81,12 +81,9 @@ public class DataPublisher : FacileActionAdapterBase
                 OnStatusMessage(MessageLevel.Info, $"Subscriber {client.Client.RemoteEndPoint} connected to publisher on port {Settings["port"]}");
             }
         }
-        catch (SocketException)
+        catch (Exception ex) when (ex is SocketException or ObjectDisposedException)
         {
             // The listener was stopped
-        }
-        catch (ObjectDisposedException)
-        {
         }
     }
 }
